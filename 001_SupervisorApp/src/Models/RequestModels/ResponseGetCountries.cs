@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using SupervisorApp.Models.ResponseModels;
+using SupervisorApp.OfflineData;
+
+namespace SupervisorApp.Models.RequestModels
+{
+    public class ResponseGetCountries : ResponseBaseModel
+    {
+        /// <summary>
+        /// Starts as an empty list, so an absent key leaves it empty.
+        /// </summary>
+        public List<Country> CountriesList { get; set; } = new List<Country>();
+    }
+}

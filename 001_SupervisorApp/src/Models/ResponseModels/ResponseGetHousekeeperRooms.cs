@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using SupervisorApp.AppConstants;
+using SupervisorApp.OfflineData;
+
+namespace SupervisorApp.Models.ResponseModels
+{
+    public class ResponseGetHousekeeperRooms : ResponseBaseModel
+    {
+        /// <summary>
+        /// Starts as an empty list, so an absent key leaves it empty.
+        /// </summary>
+        public List<HousekeeperRooms> HousekeepersRooms = new List<HousekeeperRooms>();
+	}
+}
