@@ -11,10 +11,14 @@ namespace SupervisorApp.Helpers
             {
                 exception = exception.InnerException;
             }
+            WriteLine($"{exception.GetType().Name}: {exception.Message}", color);
         }
 
         public static void WriteLine(string message, ConsoleColor color)
         {
+            Console.ForegroundColor = color;
+            Console.WriteLine(message);
+            Console.ResetColor();
         }
 
     }

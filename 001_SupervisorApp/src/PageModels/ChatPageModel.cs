@@ -5,7 +5,6 @@ using RestSharp;
 using SupervisorApp.CustomViews;
 using SupervisorApp.Extensions;
 using SupervisorApp.Helpers;
-using SupervisorApp.Interfaces;
 using SupervisorApp.Models;
 using SupervisorApp.Models.ResponseModels;
 using SupervisorApp.Models.ViewModels;
@@ -315,7 +314,7 @@ namespace SupervisorApp.PageModels
         {
             get => new Command(() =>
             {
-                LogoutCommand.Execute(null);
+                Logout();
             });
         }
         /// <summary>
@@ -395,7 +394,7 @@ namespace SupervisorApp.PageModels
         {
             get => new Command<ItemVisibilityEventArgs>(async (itemVisibilityEventArgs) =>
             {
-                if (itemVisibilityEventArgs.ItemIndex >= 1 && SelectedContactViewModel != null)
+                if (itemVisibilityEventArgs.ItemIndex >= 0 && SelectedContactViewModel != null)
                 {
                     Message message = Messages[itemVisibilityEventArgs.ItemIndex];
 
@@ -811,6 +810,7 @@ namespace SupervisorApp.PageModels
             // Attached here and detached on disappearing, so repeated appearances do not stack
             // handlers.
             GetMessagesTimer.Elapsed += timerGetMessages_Elapsed;
+            App.PollTotalMessagesCountTimerElapsed += messageTimerElapsed;
             App.CheckGlobalMessages();
             getMessagesforContact();
             GetMessagesTimer.Start();
@@ -820,6 +820,7 @@ namespace SupervisorApp.PageModels
             base.ViewIsDisappearing(sender, e);
             App.GetMessagesTimer.Interval = TimeSpan.FromSeconds(90).TotalMilliseconds;
             GetMessagesTimer.Elapsed -= timerGetMessages_Elapsed;
+            App.PollTotalMessagesCountTimerElapsed -= messageTimerElapsed;
             GetMessagesTimer.Stop();
             GetMessagesTimer.Close();
         }

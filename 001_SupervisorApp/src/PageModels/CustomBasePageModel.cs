@@ -25,5 +25,15 @@ namespace SupervisorApp.PageModels
 
 			AppResources = new LocalizedResources(typeof(AppResources), customCulture);
 		}
+
+		/// <summary>
+		/// Stops the app-wide unread poll and shows the login screen again; the stored staff stays,
+		/// so the login screen can pre-fill its user name.
+		/// </summary>
+		protected void Logout()
+		{
+			App.GetMessagesTimer.Stop();
+			CoreMethods.SwitchOutRootNavigation(Constants.DefaultNavigationServiceName);
+		}
 	}
 }

@@ -103,6 +103,8 @@ namespace SupervisorApp.PageModels
 			}
 		}
 
+		public Command LogoutCommand => new Command(Logout);
+
 		public Command DisplayOptionsPopupPageCommand
 			=> new Command(async () =>
 			{
@@ -242,6 +244,7 @@ namespace SupervisorApp.PageModels
 				}
 
 				IsTimesheetsCollectionViewRefreshing = true;
+				App.GetMessagesTimer.Start();
 			}
 		}
 

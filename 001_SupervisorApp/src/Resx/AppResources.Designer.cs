@@ -364,6 +364,12 @@ namespace SupervisorApp.Resx {
             }
         }
         
+        internal static string LoggingInText {
+            get {
+                return ResourceManager.GetString("LoggingInText", resourceCulture);
+            }
+        }
+        
         internal static string LoggingOutLoadingMessage {
             get {
                 return ResourceManager.GetString("LoggingOutLoadingMessage", resourceCulture);
@@ -811,6 +817,12 @@ namespace SupervisorApp.Resx {
         internal static string UrlSavedToast {
             get {
                 return ResourceManager.GetString("UrlSavedToast", resourceCulture);
+            }
+        }
+        
+        internal static string UrlText {
+            get {
+                return ResourceManager.GetString("UrlText", resourceCulture);
             }
         }
         

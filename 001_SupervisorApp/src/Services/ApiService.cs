@@ -10,12 +10,10 @@ using SupervisorApp.Models.ResponseModels;
 using SupervisorApp.Types;
 using SupervisorApp.Models;
 using Rg.Plugins.Popup.Pages;
-using SupervisorApp.Models.Clouds;
 using SupervisorApp.Helpers;
 using Settings = SupervisorApp.Helpers.Settings;
 using System;
 using RestSharp;
-using SupervisorApp.UtilityServices.StateRequirements;
 using Newtonsoft.Json;
 
 namespace SupervisorApp.Services

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SupervisorApp.Models.ResponseModels;
-using SupervisorApp.OfflineData;
 
 namespace SupervisorApp.Models.RequestModels
 {

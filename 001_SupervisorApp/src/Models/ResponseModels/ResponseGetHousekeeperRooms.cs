@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using SupervisorApp.AppConstants;
-using SupervisorApp.OfflineData;
 
 namespace SupervisorApp.Models.ResponseModels
 {

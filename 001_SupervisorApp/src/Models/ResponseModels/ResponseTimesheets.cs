@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SupervisorApp.AppConstants;
 
 namespace SupervisorApp.Models.ResponseModels
 {

@@ -1,0 +1,10 @@
+namespace SupervisorApp.Types
+{
+	public enum HousekeepingHistoryStatus
+	{
+		New,
+		InProgress,
+		OnHold,
+		Complete
+	}
+}

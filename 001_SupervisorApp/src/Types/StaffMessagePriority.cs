@@ -1,0 +1,11 @@
+namespace SupervisorApp.Types
+{
+	public enum StaffMessagePriority
+	{
+		Trivial,
+		Low,
+		Normal,
+		High,
+		Urgent
+	}
+}

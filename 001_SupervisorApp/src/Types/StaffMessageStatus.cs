@@ -1,0 +1,9 @@
+namespace SupervisorApp.Types
+{
+	public enum StaffMessageStatus
+	{
+		Unread,
+		Read,
+		Archived
+	}
+}
