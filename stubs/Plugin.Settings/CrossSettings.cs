@@ -22,7 +22,7 @@ namespace Plugin.Settings
 	public static class CrossSettings
 	{
 		public static ISettings Current { get; } = new FileSettings(Path.Combine(
-			Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+			Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify),
 			Assembly.GetEntryAssembly()?.GetName().Name ?? "app",
 			"settings.json"));
 	}

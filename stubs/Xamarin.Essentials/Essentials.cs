@@ -112,7 +112,7 @@ namespace Xamarin.Essentials
 		static readonly object _gate = new object();
 
 		static readonly string _path = Path.Combine(
-			Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+			Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify),
 			Assembly.GetEntryAssembly()?.GetName().Name ?? "app",
 			"securestorage.json");
 

@@ -7,15 +7,15 @@ namespace SupervisorApp.Types
 	/// </summary>
 	public enum RoomStatusType
 	{
-		[StringValue("#4CAF50")]
+		[StringValue("#2E7D32")]
 		Vacant,
-		[StringValue("#2196F3")]
+		[StringValue("#1565C0")]
 		DueIn,
-		[StringValue("#F44336")]
+		[StringValue("#C62828")]
 		Occupied,
-		[StringValue("#FF9800")]
+		[StringValue("#EF6C00")]
 		DueOut,
-		[StringValue("#9E9E9E")]
+		[StringValue("#616161")]
 		Unavailable
 	}
 }
