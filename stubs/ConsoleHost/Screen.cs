@@ -96,6 +96,10 @@ namespace ConsoleHost
 			}
 			var argument = parts.Length > 1 ? parts[1] : string.Empty;
 			var (kind, target) = _actions[number - 1];
+			if (argument.Length > 0 && !(target is Entry || target is Picker || kind == "scroll"))
+			{
+				return $"{number} takes no text: the screen may have changed, look again";
+			}
 			switch (target)
 			{
 				case Entry entry:

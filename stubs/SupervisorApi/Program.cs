@@ -49,71 +49,35 @@ public static class SupervisorApiServer
 		app.UseRouting();
 
 		// Open endpoints. Routes match with or without the trailing slash.
-		app.MapPost("login/housekeepstafflogin/", async (HttpContext context) =>
+		// Both logins work alike: the account whose user name and password match gets a new auth code.
+		IResult login(LoginRequest request, Func<LoginRequest, (Party party, object staff)?> find)
 		{
-			var request = await ReadBody<LoginRequest>(context, json);
 			if (string.IsNullOrEmpty(request?.Username) || string.IsNullOrEmpty(request.Password))
 			{
 				return Results.Json(Failure("User name and password are required"));
 			}
-			var account = store.Seed.HouseKeepStaff.FirstOrDefault(a =>
-				string.Equals(a.AppLogin, request.Username, StringComparison.OrdinalIgnoreCase) && a.Password == request.Password);
-			if (account == null)
+			var found = find(request);
+			if (found == null)
 			{
 				return Results.Json(Failure("Incorrect user name or password"));
 			}
-			Guid code = store.Issue(new Party(false, account.HouseKeepStaffId));
-			return Results.Json(new
-			{
-				Status = "SUCCESS",
-				Message = "",
-				Value = code,
-				Staff = new
-				{
-					Status = "SUCCESS",
-					Message = "",
-					Value = code,
-					account.BranchNo,
-					account.HouseKeepStaffId,
-					account.IsExpert,
-					account.AppLogin,
-					account.Name
-				}
-			});
-		});
+			return Results.Json(new { Status = "SUCCESS", Message = "", Value = store.Issue(found.Value.party), Staff = found.Value.staff });
+		}
 
-		app.MapPost("login/stafflogin/", async (HttpContext context) =>
+		static bool matches(string appLogin, string password, LoginRequest request) =>
+			string.Equals(appLogin, request.Username, StringComparison.OrdinalIgnoreCase) && password == request.Password;
+
+		app.MapPost("login/housekeepstafflogin/", async Task<IResult> (HttpContext context) => login(await ReadBody<LoginRequest>(context, json), request =>
 		{
-			var request = await ReadBody<LoginRequest>(context, json);
-			if (string.IsNullOrEmpty(request?.Username) || string.IsNullOrEmpty(request.Password))
-			{
-				return Results.Json(Failure("User name and password are required"));
-			}
-			var account = store.Seed.Staff.FirstOrDefault(a =>
-				string.Equals(a.AppLogin, request.Username, StringComparison.OrdinalIgnoreCase) && a.Password == request.Password);
-			if (account == null)
-			{
-				return Results.Json(Failure("Incorrect user name or password"));
-			}
-			Guid code = store.Issue(new Party(true, account.StaffId));
-			return Results.Json(new
-			{
-				Status = "SUCCESS",
-				Message = "",
-				Value = code,
-				Staff = new
-				{
-					Status = "SUCCESS",
-					Message = "",
-					Value = code,
-					account.BranchNo,
-					account.StaffId,
-					account.AppLogin,
-					account.Name,
-					account.JobTitle
-				}
-			});
-		});
+			var account = store.Seed.HouseKeepStaff.FirstOrDefault(a => matches(a.AppLogin, a.Password, request));
+			return account == null ? null : (new Party(false, account.HouseKeepStaffId), new { account.BranchNo, account.HouseKeepStaffId, account.IsExpert, account.AppLogin, account.Name });
+		}));
+
+		app.MapPost("login/stafflogin/", async Task<IResult> (HttpContext context) => login(await ReadBody<LoginRequest>(context, json), request =>
+		{
+			var account = store.Seed.Staff.FirstOrDefault(a => matches(a.AppLogin, a.Password, request));
+			return account == null ? null : (new Party(true, account.StaffId), new { account.BranchNo, account.StaffId, account.AppLogin, account.Name, account.JobTitle });
+		}));
 
 		app.MapGet("account/getdemocountries/", () => Results.Json(new { Status = "SUCCESS", Message = "", CountriesList = store.Seed.Countries }));
 

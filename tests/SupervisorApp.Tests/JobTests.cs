@@ -14,6 +14,7 @@ using SupervisorApp.PageModels;
 using SupervisorApp.Pages;
 using SupervisorApp.Services;
 using SupervisorApp.Types;
+using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -219,6 +220,10 @@ namespace SupervisorApp.Tests
 			Assert.False(chat.Messages.Last().IsIncoming);
 			Assert.Equal(string.Empty, chat.OutGoingText);
 
+			// Each kind of bubble comes from the page's selector; expanded, it shows the status.
+			Assert.Superset(new System.Collections.Generic.HashSet<string> { "On my way", "Unread" }, (await Ui(() => bubble(page, chat.Messages.Last()))).ToHashSet());
+			Assert.Superset(new System.Collections.Generic.HashSet<string> { "Sophie Martin", "Is 301 ready?", "Read" }, (await Ui(() => bubble(page, unread))).ToHashSet());
+
 			await Ui(() => page.CustomBackButtonAction());
 			await Until(() => Top is TimesheetsListPage);
 		}
@@ -305,6 +310,13 @@ namespace SupervisorApp.Tests
 			return await Ui(() => (ChatPageModel)Top.BindingContext);
 		}
 
+		static string[] bubble(ChatPage page, Message message)
+		{
+			var expander = (Expander)render(page.MessageCollectionView, message);
+			expander.IsExpanded = true;
+			return expander.Descendants().OfType<Label>().Select(label => label.Text).ToArray();
+		}
+
 		/// <summary>
 		/// One item of a page's list, made by that list's own template.
 		/// </summary>
@@ -312,7 +324,8 @@ namespace SupervisorApp.Tests
 
 		static View render(ItemsView list, object item)
 		{
-			var view = (View)list.ItemTemplate.CreateContent();
+			var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
+			var view = (View)template.CreateContent();
 			view.BindingContext = item;
 			return view;
 		}
