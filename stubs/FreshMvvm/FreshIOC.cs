@@ -16,8 +16,14 @@ namespace FreshMvvm
 		public void Register<TInterface>(TInterface instance, string name = "") where TInterface : class =>
 			_registrations[(typeof(TInterface), name)] = () => instance;
 
-		public void Register<TInterface, TImplementation>() where TImplementation : TInterface =>
-			_registrations[(typeof(TInterface), string.Empty)] = () => Resolve(typeof(TImplementation));
+		/// <summary>
+		/// One instance, built on first use, serves every later resolve.
+		/// </summary>
+		public void Register<TInterface, TImplementation>() where TImplementation : TInterface
+		{
+			var instance = new Lazy<object>(() => Resolve(typeof(TImplementation)));
+			_registrations[(typeof(TInterface), string.Empty)] = () => instance.Value;
+		}
 
 		public T Resolve<T>(string name = "") => (T)Resolve(typeof(T), name);
 
