@@ -45,20 +45,7 @@ namespace ConsoleHost
 				callback(state);
 				return;
 			}
-			var done = new TaskCompletionSource<bool>();
-			Post(_ =>
-			{
-				try
-				{
-					callback(state);
-					done.SetResult(true);
-				}
-				catch (Exception exception)
-				{
-					done.SetException(exception);
-				}
-			}, null);
-			done.Task.GetAwaiter().GetResult();
+			InvokeAsync(() => callback(state)).GetAwaiter().GetResult();
 		}
 
 		/// <summary>

@@ -200,7 +200,7 @@ namespace ConsoleHost
 				_lines.Add($"=== {page.GetType().Name.Replace("Page", string.Empty)} ===");
 				if (titleView != null)
 				{
-					lineOf(titleView, null);
+					add(oneLine(() => render(titleView, null)));
 				}
 				else if (!string.IsNullOrEmpty(page.Title))
 				{
@@ -251,16 +251,16 @@ namespace ConsoleHost
 		}
 
 		/// <summary>
-		/// Renders a view onto one line (a list item, or a tappable group).
+		/// What a render writes, gathered onto one line (a list item, or a tappable group).
 		/// </summary>
-		void lineOf(View view, string prefix)
+		string oneLine(Action render)
 		{
 			var outer = _inline;
 			_inline = new StringBuilder();
-			render(view, null);
+			render();
 			var text = _inline.ToString();
 			_inline = outer;
-			add(string.IsNullOrEmpty(prefix) ? text : $"{prefix} {text}");
+			return text;
 		}
 
 		void render(Element element, Color? background)
@@ -279,11 +279,7 @@ namespace ConsoleHost
 			{
 				// A tappable group reads as one numbered line.
 				var number = register("tap", element);
-				var outer = _inline;
-				_inline = new StringBuilder();
-				renderInner(element, background);
-				var text = _inline.ToString();
-				_inline = outer;
+				var text = oneLine(() => renderInner(element, background));
 				add($"[{number}] {(text.Trim().Length > 0 ? text : commandName(tap))}");
 				return;
 			}
@@ -378,18 +374,10 @@ namespace ConsoleHost
 				{
 					add(item.ToString());
 				}
-				else if (nested)
-				{
-					var outer = _inline;
-					_inline = new StringBuilder();
-					render(view, background);
-					var text = _inline.ToString();
-					_inline = outer;
-					add($"[ {text} ]");
-				}
 				else
 				{
-					lineOf(view, "-");
+					var text = oneLine(() => render(view, background));
+					add(nested ? $"[ {text} ]" : $"- {text}");
 				}
 			}
 			_depth--;
