@@ -3,6 +3,8 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using ConsoleHost;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Rg.Plugins.Popup.Services;
 using SupervisorApp.CustomViews;
 using SupervisorApp.Helpers;
@@ -235,6 +237,8 @@ namespace SupervisorApp.Tests
 			await StartAppAsync();
 			var chat = await OpenChatAsync(await LogInAsync());
 			var page = (ChatPage)await Ui(() => Top);
+			// With no conversation open the scroll button has nothing to scroll to.
+			await Ui(() => chat.ScrollToRecentMessage.Execute(null));
 			var sophie = await Ui(() => chat.Contacts.First());
 			await Ui(() => sophie.OnContactTappedCommand.Execute(sophie));
 			await Until(() => chat.Messages.Count == 40);
@@ -287,6 +291,24 @@ namespace SupervisorApp.Tests
 			Assert.True(response.Success);
 			Assert.Equal(15, response.Timesheets.Count);
 			Assert.NotEqual(stale, Settings.CurrentHouseKeepingStaff.Value);
+
+			// A server that takes the login but still refuses the timesheet is asked once more, then
+			// the call fails.
+			var logins = 0;
+			await using var refusing = WebApplication.CreateBuilder().Build();
+			refusing.Urls.Add("http://127.0.0.1:9190");
+			refusing.MapPost("login/housekeepstafflogin/", () =>
+			{
+				logins++;
+				return Results.Json(new { Status = "SUCCESS", Value = Guid.NewGuid(), Staff = new { BranchNo = 1 } });
+			});
+			refusing.MapGet("timesheet/currenttimesheet/", () => Results.Unauthorized());
+			await refusing.StartAsync();
+			Settings.GlobalSettings = new GlobalSettings { Url = "http://127.0.0.1:9190" };
+			var refused = FreshMvvm.FreshIOC.Container.Resolve<IApiService>().GetTimesheetsRequestAsync(1, LoginModel.AppResources);
+			await Task.WhenAny(refused, Task.Delay(TimeSpan.FromSeconds(10)));
+			Assert.True(refused.IsFaulted);
+			Assert.Equal(1, logins);
 		}
 
 		[Fact]

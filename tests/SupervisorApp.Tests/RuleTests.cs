@@ -5,17 +5,24 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Reflection;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
+using FreshMvvm;
 using Rg.Plugins.Popup.Services;
 using SupervisorApp.Converters;
 using SupervisorApp.Extensions;
 using SupervisorApp.Helpers;
 using SupervisorApp.Localization;
 using SupervisorApp.Models;
+using SupervisorApp.Models.RequestModels;
 using SupervisorApp.Models.ViewModels;
 using SupervisorApp.PageModels;
 using SupervisorApp.Pages;
+using SupervisorApp.Services;
 using SupervisorApp.Types;
+using Xamarin.Essentials.Implementation;
 using Xamarin.Forms;
 using Xunit;
 
@@ -47,6 +54,56 @@ namespace SupervisorApp.Tests
 			await Until(() => Printed.Contains("[toast] Incorrect user name or password"));
 			Assert.IsType<LoginPage>(await Ui(() => Top));
 			Assert.Null(Settings.CurrentHouseKeepingStaff);
+		}
+
+		[Fact]
+		public async Task Demo_login_asks_once_for_an_empty_country_list_and_stays_on_the_login_screen_without_contacts()
+		{
+			var api = DispatchProxy.Create<IApiService, AnsweringApi>();
+			var model = await Ui(() =>
+			{
+				FreshIOC.Container.Register(api);
+				return (LoginPageModel)FreshPageModelResolver.ResolvePageModel<LoginPageModel>().BindingContext;
+			});
+			await Ui(() => model.UsingDemo = true);
+
+			AnsweringApi.NoCountries = true;
+			await Ui(() => model.LoginClickedCommand.Execute(null));
+			await Until(() => Printed.Contains("[toast] No demo countries available"));
+			Assert.Equal(1, AnsweringApi.CountryRequests);
+
+			AnsweringApi.NoCountries = false;
+			AnswerActionSheet("Australia");
+			await Ui(() => model.LoginClickedCommand.Execute(null));
+			await Until(() => Printed.Contains("HttpRequestException: The server did not answer"));
+			await Task.Delay(500);
+			await Settled();
+			Assert.IsType<LoginPage>(await Ui(() => Top));
+		}
+
+		/// <summary>
+		/// The app's ApiService, but the server answers an empty demo country list while NoCountries
+		/// is set, and the contacts request fails.
+		/// </summary>
+		public class AnsweringApi : DispatchProxy
+		{
+			public static bool NoCountries;
+			public static int CountryRequests;
+			readonly IApiService _server = new ApiService(UserDialogs.Instance, new SecureStorageImplementation());
+
+			protected override object Invoke(MethodInfo method, object[] args)
+			{
+				switch (method.Name)
+				{
+					case nameof(IApiService.GetCountriesRequestAsync) when NoCountries:
+						CountryRequests++;
+						return Task.Run(() => new ResponseGetCountries { Status = "SUCCESS" });
+					case nameof(IApiService.GetAllMessagesApiRequestAsync):
+						return Task.FromException<List<Contact>>(new HttpRequestException("The server did not answer"));
+					default:
+						return method.Invoke(_server, args);
+				}
+			}
 		}
 
 		[Fact]
@@ -101,7 +158,7 @@ namespace SupervisorApp.Tests
 		}
 
 		[Fact]
-		public async Task A_send_the_server_refuses_is_taken_back_and_sending_to_nobody_asks_for_a_contact()
+		public async Task A_send_the_server_refuses_or_that_fails_is_taken_back_and_sending_to_nobody_asks_for_a_contact()
 		{
 			var chat = await openChatAsync();
 			await Ui(() => chat.SendMessageCommand.Execute(null));
@@ -118,6 +175,18 @@ namespace SupervisorApp.Tests
 			await Until(() => Printed.Contains("[toast] The message text is empty"));
 			Assert.Equal(40, chat.Messages.Count);
 			Assert.DoesNotContain(chat.Messages, message => !message.IsIncoming && message.MessageId == 0);
+
+			// The server no longer knows the auth code: the request fails rather than answering.
+			var staff = Settings.CurrentHouseKeepingStaff;
+			staff.Value = Guid.NewGuid();
+			Settings.CurrentHouseKeepingStaff = staff;
+			await Ui(() =>
+			{
+				chat.OutGoingText = "Back in five";
+				chat.SendMessageCommand.Execute(null);
+			});
+			await Until(() => Printed.Contains("[toast] Something went wrong. Please try again."));
+			Assert.DoesNotContain(chat.Messages, message => message.ContentText == "Back in five");
 		}
 
 		[Fact]

@@ -496,7 +496,7 @@ namespace SupervisorApp.PageModels
         {
             get => new Command(() =>
             {
-                if (_canClick)
+                if (_canClick && Messages.Any())
                 {
                     _canClick = false;
                     Message message = Messages[Messages.Count - 1];
@@ -600,7 +600,7 @@ namespace SupervisorApp.PageModels
 
                             // The outgoing message is shown before the result is checked, so it
                             // appears immediately. It is removed again if the server replies with
-                            // a failure.
+                            // a failure or the request fails.
                             Messages.Add(outGoingMessage);
 
                             if (responseSendMessageModel?.Success == true)
@@ -620,10 +620,10 @@ namespace SupervisorApp.PageModels
 
                                 OutGoingText = string.Empty;
                             }
-                            else if (responseSendMessageModel != null)
+                            else
                             {
                                 Messages.Remove(outGoingMessage);
-                                _userDialogs.Toast(responseSendMessageModel?.Message);
+                                _userDialogs.Toast(responseSendMessageModel?.Message ?? AppResources["GenericErrorMessage"]);
                             }
                         }
                         else
@@ -864,13 +864,13 @@ namespace SupervisorApp.PageModels
         {
             // Counts elapsed seconds and carries the overflow into minutes and then hours.
             SecsCleanTime++;
-            if (SecsCleanTime == 59)
+            if (SecsCleanTime == 60)
             {
                 MinsCleanTime++;
                 SecsCleanTime = 0;
             }
 
-            if (MinsCleanTime == 59)
+            if (MinsCleanTime == 60)
             {
                 HoursCleanTime++;
                 MinsCleanTime = 0;

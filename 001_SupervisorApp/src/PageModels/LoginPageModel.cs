@@ -171,7 +171,7 @@ namespace SupervisorApp.PageModels
 				if (staff != null && !string.IsNullOrEmpty(staff.AppLogin))
 				{
 					UserName = globalSettings.UsingDemo ? string.Empty : staff.AppLogin;
-					string password = await SecureStorage.GetAsync("password").ConfigureAwait(false);
+					string password = await SecureStorage.GetAsync("password").ConfigureAwait(true);
 					Password = password;
 				}
 				else
@@ -225,7 +225,7 @@ namespace SupervisorApp.PageModels
 					else
 					{
 						bool countriesResponse = await GetCountriesTaskAsync().ConfigureAwait(false);
-						if (countriesResponse == true)
+						if (countriesResponse == true && Countries.Any())
 						{
 							LoginClickedCommand.Execute(null);
 						}
@@ -422,7 +422,10 @@ namespace SupervisorApp.PageModels
 				resultStaff.AppLogin = UserName;
 				Settings.CurrentHouseKeepingStaff = resultStaff;
 
-				await getMessagesAndServicesAsync(resultStaff).ConfigureAwait(true);
+				if (!await getMessagesAndServicesAsync(resultStaff).ConfigureAwait(true))
+				{
+					return;
+				}
 
 				if (Xamarin.Essentials.DeviceInfo.Platform == DevicePlatform.Unknown)
 				{

@@ -15,6 +15,7 @@ using SupervisorApp.Helpers;
 using SupervisorApp.Models;
 using SupervisorApp.Models.ResponseModels;
 using SupervisorApp.Models.ViewModels;
+using SupervisorApp.Pages;
 using SupervisorApp.Services;
 using SupervisorApp.Types;
 using Settings = SupervisorApp.Helpers.Settings;
@@ -36,13 +37,11 @@ namespace SupervisorApp.PageModels
 		public Command OpenMessagingCommand
 			=> new Command(async () =>
 			{
-				// The check compares the page's type with a page model type, so it holds only if
-				// the stack holds models; otherwise it is always true.
 				var lastPage = CurrentPage.Navigation.NavigationStack;
 
 				// Pushing chat only when it is not already on top stops repeated taps from
 				// stacking duplicate chat pages.
-				if (lastPage[lastPage.Count - 1].GetType() != typeof(ChatPageModel))
+				if (lastPage[lastPage.Count - 1].GetType() != typeof(ChatPage))
 				{
 					var networkAccess = Connectivity.NetworkAccess;
 					// Any access level other than None counts as online, so Local or
@@ -271,8 +270,7 @@ namespace SupervisorApp.PageModels
 
 		internal async Task RefreshTimesheetsListAsync()
 		{
-			// This message stays after a refresh, whether it succeeds or fails, because nothing
-			// here resets it.
+			// Shown while the refresh runs and cleared when it ends, whether it succeeds or fails.
 			EmptyListMessage = AppResources["RefreshingRoomsListMessage"];
 
 			var response = await Policy<ResponseGetHousekeeperRooms>
@@ -323,6 +321,7 @@ namespace SupervisorApp.PageModels
 					}));
 			}
 
+			EmptyListMessage = string.Empty;
 			// The flag is cleared on every path so the pull-to-refresh spinner never stays on.
 			IsTimesheetsCollectionViewRefreshing = false;
 		}

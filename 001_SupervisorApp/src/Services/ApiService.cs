@@ -265,7 +265,7 @@ namespace SupervisorApp.Services
 			throw response.ErrorException;
 		}
 
-		public async Task<ResponseTimesheets> GetTimesheetsRequestAsync(int HotelID, LocalizedResources appResources)
+		public async Task<ResponseTimesheets> GetTimesheetsRequestAsync(int HotelID, LocalizedResources appResources, bool logInAgain = true)
 		{
 			var parameterDictionary = new Dictionary<string, string>
 			{
@@ -287,7 +287,7 @@ namespace SupervisorApp.Services
 			{
 				return JsonConvert.DeserializeObject<ResponseTimesheets>(response.Content);
 			}
-			else if (response.StatusCode == HttpStatusCode.Unauthorized)
+			else if (response.StatusCode == HttpStatusCode.Unauthorized && logInAgain)
 			{
 				var password = await _secureStorage.GetAsync("password").ConfigureAwait(false);
 				var username = await _secureStorage.GetAsync("username").ConfigureAwait(false);
@@ -307,7 +307,7 @@ namespace SupervisorApp.Services
 				if (responseLoginHouseKeepStaff?.Success == true)
 				{
 					Settings.CurrentHouseKeepingStaff = responseLoginHouseKeepStaff.Staff;
-					return await GetTimesheetsRequestAsync(HotelID, appResources).ConfigureAwait(false);
+					return await GetTimesheetsRequestAsync(HotelID, appResources, false).ConfigureAwait(false);
 				}
 			}
 			else if (response.ResponseStatus == ResponseStatus.None)

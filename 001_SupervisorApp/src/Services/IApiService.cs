@@ -29,7 +29,7 @@ namespace SupervisorApp.Services
 
 		Task<ResponseLoginHouseKeepStaff> LoginRequestAsync(RequestLoginStaff requestLoginStaff, string url, LocalizedResources AppResources = default);
 
-		Task<ResponseTimesheets> GetTimesheetsRequestAsync(int HotelID, LocalizedResources appResources);
+		Task<ResponseTimesheets> GetTimesheetsRequestAsync(int HotelID, LocalizedResources appResources, bool logInAgain = true);
 
 		Task<ResponseGetCountries> GetCountriesRequestAsync();
 
