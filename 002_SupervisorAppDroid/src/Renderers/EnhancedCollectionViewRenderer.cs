@@ -30,8 +30,9 @@ namespace SupervisorApp.Droid.Renderers
                 _enhancedCollectionView = collectionView;
             }
 
-            // Subscribes on every element change, so repeated changes add further handlers and
-            // raise each appearance more than once.
+            // Taken off before it is added, so repeated element changes keep one handler and raise
+            // each appearance once.
+            ChildViewAdded -= enhancedCollectionViewRenderer_ChildViewAdded;
             ChildViewAdded += enhancedCollectionViewRenderer_ChildViewAdded;
         }
 
