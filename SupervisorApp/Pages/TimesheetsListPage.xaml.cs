@@ -23,7 +23,7 @@ namespace SupervisorApp.Pages
             InitializeComponent();
             ServicesCollectionView.ItemTemplate = CreateServiceTemplate();
             RoomStatesCollectionView.ItemTemplate = CreateColorTemplate();
-            HousekeepersCollectionView.ItemTemplate = new DataTemplate(new @be { root = this }.LoadDataTemplate);
+            HousekeepersCollectionView.ItemTemplate = new DataTemplate(new HousekeeperRowTemplateLoader { root = this }.LoadDataTemplate);
         }
 
         private DataTemplate CreateServiceTemplate()
@@ -103,7 +103,7 @@ namespace SupervisorApp.Pages
     
 
         
-        private sealed partial class @be {
+        private sealed partial class HousekeeperRowTemplateLoader {
             
             internal TimesheetsListPage root;
             
@@ -185,7 +185,7 @@ namespace SupervisorApp.Pages
                 @__CollectionView.ItemsLayout = @__LinearItemsLayout;
                 // The room item template gets the same root as this loader, so its resource
                 // lookups resolve against the same page.
-                bf @__ItemTemplateLoader = new bf();
+                RoomCardTemplateLoader @__ItemTemplateLoader = new RoomCardTemplateLoader();
                 @__ItemTemplateLoader.root = root;
                 global::Xamarin.Forms.DataTemplate @__DataTemplate0 = new global::Xamarin.Forms.DataTemplate(@__ItemTemplateLoader.LoadDataTemplate);
                 @__CollectionView.SetValue(global::Xamarin.Forms.ItemsView.ItemTemplateProperty, @__DataTemplate0);
@@ -208,7 +208,7 @@ namespace SupervisorApp.Pages
         }
     
 
-        private sealed partial class bf {
+        private sealed partial class RoomCardTemplateLoader {
             
             internal TimesheetsListPage root;
             
