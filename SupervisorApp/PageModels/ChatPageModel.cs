@@ -99,9 +99,9 @@ namespace SupervisorApp.PageModels
 
         #region Constructors
 
-        public ChatPageModel(IApiService databaseService, IUserDialogs userDialogs)
+        public ChatPageModel(IApiService apiService, IUserDialogs userDialogs)
         {
-            _apiService = databaseService;
+            _apiService = apiService;
             _userDialogs = userDialogs;
         }
         #endregion Constructors
@@ -361,7 +361,7 @@ namespace SupervisorApp.PageModels
             });
         }
         /// <summary>
-        /// Gets or sets the mints clean time.
+        /// Gets or sets the minutes clean time.
         /// </summary>
         public int MinsCleanTime
         {
@@ -447,7 +447,7 @@ namespace SupervisorApp.PageModels
                             }, async e =>
                             {
                                 ConsoleHelper.WriteLine(e.Exception, ConsoleColor.Red);
-                            }).ExecuteAsync(async () => await _apiService.GetStaffMessagesAsync(40 * MessagesMultiplier, StaffMessageStatus.Read, true, SelectedContactViewModel.StaffId, SelectedContactViewModel.HouseKeepStaffId).ConfigureAwait(false)).ConfigureAwait(true)) ?? new List<StaffMessage>()).OrderBy((messages) => messages.MessageDate).Take(40).Select(oldMessage =>
+                            }).ExecuteAsync(async () => await _apiService.GetStaffMessagesAsync(40 * MessagesMultiplier, StaffMessageStatus.Read, true, SelectedContactViewModel.StaffId, SelectedContactViewModel.HouseKeepStaffId).ConfigureAwait(false)).ConfigureAwait(true)) ?? new List<StaffMessage>()).OrderBy((staffMessage) => staffMessage.MessageDate).Take(40).Select(oldMessage =>
                              new Message
                              {
                                  ContentText = oldMessage.Text.CompactWhitespacesAndNewLines(),
@@ -463,12 +463,12 @@ namespace SupervisorApp.PageModels
                             // never inserted twice.
                             HashSet<int> excludedIDs = new HashSet<int>(Messages.Select(p => p.MessageId));
 
-                            IEnumerable<Message> itemsToSkip = from p in itemsToInsert where !excludedIDs.Contains(p.MessageId) select p;
+                            IEnumerable<Message> newItems = from p in itemsToInsert where !excludedIDs.Contains(p.MessageId) select p;
 
                             // The multiplier grows only when something new came back. Once the
                             // start of the history is reached, further scrolling to the top stops
                             // widening the request.
-                            if (itemsToSkip.Any())
+                            if (newItems.Any())
                             {
                                 MessagesMultiplier++;
                                 if (Messages.Any())
@@ -476,7 +476,7 @@ namespace SupervisorApp.PageModels
                                     // The reference is taken before the insert, because inserting
                                     // at index 0 shifts every index.
                                     Message lastMessage = Messages[Messages.Count - 1];
-                                    Messages.InsertRange(0, itemsToSkip);
+                                    Messages.InsertRange(0, newItems);
                                     (CurrentPage as ChatPage).MessageCollectionView.ScrollTo(lastMessage, null, ScrollToPosition.Start, false);
                                 }
                             }
@@ -793,10 +793,10 @@ namespace SupervisorApp.PageModels
                 {
                     await selectContactAsync(contactViewModel).ConfigureAwait(true);
                 }
-                ContactViewModel contactViewModel1 = Contacts?.FirstOrDefault(vm => vm.StaffId != null && vm.StaffId.Value == contactId.Value);
-                if (contactViewModel1 != null)
+                ContactViewModel staffContactViewModel = Contacts?.FirstOrDefault(vm => vm.StaffId != null && vm.StaffId.Value == contactId.Value);
+                if (staffContactViewModel != null)
                 {
-                    await selectContactAsync(contactViewModel1).ConfigureAwait(true);
+                    await selectContactAsync(staffContactViewModel).ConfigureAwait(true);
                 }
             }
         }
@@ -947,7 +947,7 @@ namespace SupervisorApp.PageModels
 
                 if (unreadMessages != null)
                 {
-                    IEnumerable<Message> MessageStaffViewModels = unreadMessages.OrderBy((messages) => messages.MessageDate).Select(staffMessage =>
+                    IEnumerable<Message> MessageStaffViewModels = unreadMessages.OrderBy((staffMessage) => staffMessage.MessageDate).Select(staffMessage =>
                         new Message
                         {
                             ContentText = staffMessage.Text.CompactWhitespacesAndNewLines(),

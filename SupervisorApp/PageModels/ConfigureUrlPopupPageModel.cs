@@ -158,9 +158,9 @@ namespace SupervisorApp.PageModels
 		private readonly IUserDialogs _userDialogs;
 		public LoginPageModel LoginPageModel;
 
-		public ConfigureUrlPopupPageModel(IApiService databaseService, IUserDialogs userDialogs)
+		public ConfigureUrlPopupPageModel(IApiService apiService, IUserDialogs userDialogs)
 		{
-			_apiService = databaseService;
+			_apiService = apiService;
 			_userDialogs = userDialogs;
 		}
 

@@ -279,9 +279,9 @@ namespace SupervisorApp.PageModels
 								resultStaff.AppLogin = UserName;
 								Settings.CurrentHouseKeepingStaff = resultStaff;
 
-								bool successGetMessagesHo = await getMessagesAndServicesAsync(resultStaff).ConfigureAwait(true);
+								bool successGetContactsAndServices = await getContactsAndServicesAsync(resultStaff).ConfigureAwait(true);
 
-								if (successGetMessagesHo)
+								if (successGetContactsAndServices)
 								{
 									if (!string.IsNullOrEmpty(Password) && Xamarin.Essentials.DeviceInfo.DeviceType == DeviceType.Physical)
 									{
@@ -316,7 +316,7 @@ namespace SupervisorApp.PageModels
 			}
 		});
 
-		private async Task<bool> getMessagesAndServicesAsync(User userStaff)
+		private async Task<bool> getContactsAndServicesAsync(User userStaff)
 		{
 			Task<List<Contact>> getContactsTask = Policy<List<Contact>>
 				.Handle<Exception>()
@@ -330,7 +330,7 @@ namespace SupervisorApp.PageModels
 				.ExecuteAsync(async () =>
 				{
 					return await _apiService
-						.GetAllMessagesApiRequestAsync(true, false)
+						.GetContactsRequestAsync(true, false)
 						.ConfigureAwait(false);
 				});
 
@@ -384,7 +384,7 @@ namespace SupervisorApp.PageModels
 
 		internal async Task DemoLoginAsync(string countrySelected)
 		{
-			Country Country = Countries.Find(element => element.Name == countrySelected);
+			Country country = Countries.Find(element => element.Name == countrySelected);
 
 			ResponseLoginHouseKeepStaff loginResponse = await Policy<ResponseLoginHouseKeepStaff>
 				.Handle<Exception>()
@@ -402,7 +402,7 @@ namespace SupervisorApp.PageModels
 						{
 							Password = Application.Current.Resources["DemoPassword"].ToString(),
 							Username = Application.Current.Resources["DemoUserName"].ToString()
-						}, $"http://demo-server.example:{Country.PortNo}", AppResources)
+						}, $"http://demo-server.example:{country.PortNo}", AppResources)
 						.ConfigureAwait(false);
 
 				}).ConfigureAwait(true);
@@ -413,7 +413,7 @@ namespace SupervisorApp.PageModels
 				Password = string.Empty;
 
 				GlobalSettings globalSettings = Settings.GlobalSettings ?? new GlobalSettings();
-				globalSettings.Url = $"http://demo-server.example:{Country.PortNo}";
+				globalSettings.Url = $"http://demo-server.example:{country.PortNo}";
 				globalSettings.UsingDemo = true;
 				Settings.GlobalSettings = globalSettings;
 
@@ -422,7 +422,7 @@ namespace SupervisorApp.PageModels
 				resultStaff.AppLogin = UserName;
 				Settings.CurrentHouseKeepingStaff = resultStaff;
 
-				if (!await getMessagesAndServicesAsync(resultStaff).ConfigureAwait(true))
+				if (!await getContactsAndServicesAsync(resultStaff).ConfigureAwait(true))
 				{
 					return;
 				}

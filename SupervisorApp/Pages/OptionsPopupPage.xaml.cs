@@ -23,19 +23,19 @@ namespace SupervisorApp.Pages
             if (picker == null)
                 return;
 
-            var settings = Settings.CurrentHouseKeepingStaff;
-            if (settings == null)
+            var staff = Settings.CurrentHouseKeepingStaff;
+            if (staff == null)
                 return;
 
             // Cast throws unless SupportedLanguages holds CultureInfo items; a cleared picker
             // yields null.
-            settings.PreferredCultureInfo = (CultureInfo) picker.SelectedItem;
+            staff.PreferredCultureInfo = (CultureInfo) picker.SelectedItem;
 
             // Assigned back so the Settings setter runs; changing the property on the object alone
             // goes through no setter.
-            Settings.CurrentHouseKeepingStaff = settings;
+            Settings.CurrentHouseKeepingStaff = staff;
 
-            App.SetLanguage(settings.PreferredCultureInfo);
+            App.SetLanguage(staff.PreferredCultureInfo);
 
             // Runs after SetLanguage so the reloaded list uses the new language.
             viewModel.TimesheetsListPageModel?.PullToRefreshTimesheetsList.Execute(null);

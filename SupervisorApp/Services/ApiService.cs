@@ -35,7 +35,7 @@ namespace SupervisorApp.Services
 			var parameterDictionary = new Dictionary<string, string>();
 			var headerDictionary = new Dictionary<string, string>
 			{
-				{"housekeepstaffauthcode", SupervisorApp.Helpers.Settings.CurrentHouseKeepingStaff.Value.ToString() }
+				{"housekeepstaffauthcode", Settings.CurrentHouseKeepingStaff.Value.ToString() }
 			};
 			var response = await Policy.Handle<Exception>().WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)), (exception, timeSpan) => { }).ExecuteAsync(async () => await executeRestRequestAsync<object>(CurrentUrl, "staffmessages/getunreadmessagecount/", Method.Get, (int)TimeSpan.FromSeconds(15).TotalMilliseconds, parameterDictionary, headerDictionary, default).ConfigureAwait(false)).ConfigureAwait(false);
 			if (response.IsSuccessful)
@@ -53,7 +53,7 @@ namespace SupervisorApp.Services
 			};
 			var headerDictionary = new Dictionary<string, string>
 			{
-				{"housekeepstaffauthcode", SupervisorApp.Helpers.Settings.CurrentHouseKeepingStaff.Value.ToString() }
+				{"housekeepstaffauthcode", Settings.CurrentHouseKeepingStaff.Value.ToString() }
 			};
 			var response = await Policy.Handle<Exception>().WaitAndRetryAsync(5, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)), (exception, timeSpan) => { }).ExecuteAsync(async () => await executeRestRequestAsync<object>(CurrentUrl, "supervisor/gethousekeeperrooms/", Method.Get, (int)TimeSpan.FromSeconds(30).TotalMilliseconds, parameterDictionary, headerDictionary, default).ConfigureAwait(false)).ConfigureAwait(false);
 			if (response.IsSuccessful)
@@ -63,7 +63,7 @@ namespace SupervisorApp.Services
 			throw response.ErrorException;
 		}
 
-		public async Task<List<Contact>> GetAllMessagesApiRequestAsync(bool getStaff, bool getHousekeepStaff)
+		public async Task<List<Contact>> GetContactsRequestAsync(bool getStaff, bool getHousekeepStaff)
 		{
 			var parameterDictionary = new Dictionary<string, string>
 			{
@@ -72,7 +72,7 @@ namespace SupervisorApp.Services
 			};
 			var headerDictionary = new Dictionary<string, string>
 			{
-				{"housekeepstaffauthcode", SupervisorApp.Helpers.Settings.CurrentHouseKeepingStaff.Value.ToString() }
+				{"housekeepstaffauthcode", Settings.CurrentHouseKeepingStaff.Value.ToString() }
 			};
 			var response = await Policy.Handle<Exception>()
 				.WaitAndRetryAsync(3, _ => TimeSpan.FromMilliseconds(500), (exception, timeSpan) => { })
@@ -205,7 +205,7 @@ namespace SupervisorApp.Services
 
 			var headerDictionary = new Dictionary<string, string>
 			{
-				{"housekeepstaffauthcode", SupervisorApp.Helpers.Settings.CurrentHouseKeepingStaff.Value.ToString() }
+				{"housekeepstaffauthcode", Settings.CurrentHouseKeepingStaff.Value.ToString() }
 			};
 			var response = await Policy.Handle<Exception>()
 				.WaitAndRetryAsync(3, _ => TimeSpan.FromMilliseconds(500), (exception, timeSpan) => { })
@@ -222,8 +222,7 @@ namespace SupervisorApp.Services
 						.ConfigureAwait(false);
 			if (response.IsSuccessful)
 			{
-				var serializedObject = JsonConvert.DeserializeObject<List<StaffMessage>>(response.Content);
-				return serializedObject;
+				return JsonConvert.DeserializeObject<List<StaffMessage>>(response.Content);
 			}
 			throw response.ErrorException;
 		}
@@ -273,7 +272,7 @@ namespace SupervisorApp.Services
 			};
 			var headerDictionary = new Dictionary<string, string>
 			{
-				{"housekeepstaffauthcode", SupervisorApp.Helpers.Settings.CurrentHouseKeepingStaff.Value.ToString() }
+				{"housekeepstaffauthcode", Settings.CurrentHouseKeepingStaff.Value.ToString() }
 			};
 			var response = await executeRestRequestAsync(
 						CurrentUrl,
@@ -296,7 +295,7 @@ namespace SupervisorApp.Services
 						fallbackAction: async cancellationToken => default,
 						onFallbackAsync: async result =>
 						{
-							SupervisorApp.Helpers.ConsoleHelper.WriteLine(result.Exception, ConsoleColor.Red);
+							ConsoleHelper.WriteLine(result.Exception, ConsoleColor.Red);
 						})
 					.ExecuteAsync(async () =>
 						await LoginRequestAsync(new RequestLoginStaff

@@ -17,7 +17,7 @@ namespace SupervisorApp.Services
 
 		Task<ResponseGetHousekeeperRooms> GetHousekeeperRoomsRequestAsync(int hotelId);
 
-		Task<List<Contact>> GetAllMessagesApiRequestAsync(bool getStaff, bool getHousekeepStaff);
+		Task<List<Contact>> GetContactsRequestAsync(bool getStaff, bool getHousekeepStaff);
 
 		Task<ResponseGetHouseKeepingService> GetServicesRequestAsync(int hotelId, Guid housekeepstaffauthcode);
 

@@ -98,7 +98,7 @@ namespace SupervisorApp.Tests
 					case nameof(IApiService.GetCountriesRequestAsync) when NoCountries:
 						CountryRequests++;
 						return Task.Run(() => new ResponseGetCountries { Status = "SUCCESS" });
-					case nameof(IApiService.GetAllMessagesApiRequestAsync):
+					case nameof(IApiService.GetContactsRequestAsync):
 						return Task.FromException<List<Contact>>(new HttpRequestException("The server did not answer"));
 					default:
 						return method.Invoke(_server, args);

@@ -23,11 +23,11 @@ namespace SupervisorApp.Models.ViewModels
             MessagingCenter.Subscribe<object, CultureChangedMessage>(
                 this,
                 "CultureChanged",
-                (_, culture) =>
+                (_, cultureChangedMessage) =>
                 {
                     // Switch the shared resources first so the lookup below reads the new culture,
                     // whichever subscriber MessagingCenter calls first.
-                    RoomStateViewModel.AppResources.onCultureChanged(this, culture);
+                    AppResources.onCultureChanged(this, cultureChangedMessage);
                     if (!string.IsNullOrEmpty(NameKey))
                     {
                         Name = AppResources[NameKey];
