@@ -37,11 +37,11 @@ namespace SupervisorApp.PageModels
 		public Command OpenMessagingCommand
 			=> new Command(async () =>
 			{
-				var lastPage = CurrentPage.Navigation.NavigationStack;
+				var navigationStack = CurrentPage.Navigation.NavigationStack;
 
 				// Pushing chat only when it is not already on top stops repeated taps from
 				// stacking duplicate chat pages.
-				if (lastPage[lastPage.Count - 1].GetType() != typeof(ChatPage))
+				if (navigationStack[navigationStack.Count - 1].GetType() != typeof(ChatPage))
 				{
 					var networkAccess = Connectivity.NetworkAccess;
 					// Any access level other than None counts as online, so Local or
@@ -107,7 +107,6 @@ namespace SupervisorApp.PageModels
 		public Command DisplayOptionsPopupPageCommand
 			=> new Command(async () =>
 			{
-				var currentPageStack = CurrentPage.Navigation.NavigationStack;
 				// Only one popup at a time; a tap while any popup is showing does nothing.
 				if (!PopupNavigation.Instance.PopupStack.Any())
 				{
