@@ -29,7 +29,7 @@ using Xunit;
 namespace SupervisorApp.Tests
 {
 	/// <summary>
-	/// The rules, branches and error paths the jobs rest on.
+	/// The rules, branches and error paths the features rest on.
 	/// </summary>
 	public class RuleTests : AppTest
 	{

@@ -24,9 +24,9 @@ using Xunit;
 namespace SupervisorApp.Tests
 {
 	/// <summary>
-	/// One test a job of the app, each through App as the console host starts it.
+	/// One test a feature of the app, each through App as the console host starts it.
 	/// </summary>
-	public class JobTests : AppTest
+	public class FeatureTests : AppTest
 	{
 		[Fact]
 		public async Task Start_shows_the_login_screen_in_demo_mode_with_the_demo_countries()
